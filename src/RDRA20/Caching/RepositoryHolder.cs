@@ -1,0 +1,5 @@
+namespace Caching {
+	internal class RepositoryHolder {
+		public static EA.Repository Repository;
+	}
+}

@@ -1,0 +1,9 @@
+namespace Caching
+{
+  internal enum Mode
+  {
+    Idle,
+    Running,
+    Stopped
+  }
+}
