@@ -2,9 +2,9 @@ namespace Caching
 {
   internal enum Level
   {
-    Level1 = 1,
-    Level2,
-    Level3,
-    Level4
+    Top = 1,
+    Right,
+    Bottom,
+    Left
   };
 }

@@ -2,8 +2,8 @@ namespace Caching
 {
   internal enum Mode
   {
-    Idle,
-    Running,
-    Stopped
+    None,
+    Positive,
+    Negative
   }
 }

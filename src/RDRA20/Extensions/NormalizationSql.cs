@@ -147,7 +147,7 @@ namespace RDRA20 {
 			}
 
 			EA.Package apkg = AddinContext.Repository2.GetPackageByID(pkgId);
-			EA.Diagram diag = this.SelectDiagram(apkg, "");
+			EA.Diagram diag = this.SelectDiagram(apkg, "全ダイアグラム一覧");
 			if (diag == null) {
 				diag = apkg.Diagrams.AddNew("全ダイアグラム一覧", "Custom");
 				for (int i = 0; i < DIAGRAM_COUNT; i++) {

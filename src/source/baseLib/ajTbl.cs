@@ -232,6 +232,20 @@ namespace RDRA20
 
        }
 
+       public void AddLabeledColumn(string header, TableDocument table)
+       {
+          this.columnNames.Add(header);
+
+          XmlNode row = this.tableDocument["customtable"]["table"].ChildNodes[0];
+          XmlNode column = this.tableDocument.CreateElement("column");
+          column.InnerText = header;
+          row.AppendChild(column);
+
+          XmlElement targetCell = GetStyleCell(0, this.columnNames.Count - 1);
+          XmlNode sourceCell = table.GetStyleCell(0, 1);
+          AddChildNodes(sourceCell, targetCell);
+       }
+
        public void ApplyBackgroundColors(TableDocument table = null)
        {
           if (table == null) { table = this; }

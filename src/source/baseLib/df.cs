@@ -22,6 +22,15 @@ namespace Caching
           }
           return this.offsets[(int) side - 1, (int) mode];
        }
+
+       public void Advance(Level side, Mode mode)
+       {
+          if (this.ignoreOffsets)
+          {
+             return;
+          }
+          this.offsets[(int) side - 1, (int) mode]++;
+       }
     }
    static class SideExtensions
    {
@@ -29,12 +38,12 @@ namespace Caching
       {
          switch(side)
          {
-            case Level.up: { return Level.down; }
-            case Level.down: { return Level.up; }
-            case Level.left: { return Level.right; }
-            case Level.right: { return Level.left; }
+            case Level.Top: { return Level.Bottom; }
+            case Level.Bottom: { return Level.Top; }
+            case Level.Left: { return Level.Right; }
+            case Level.Right: { return Level.Left; }
          }
-         return Level.up;
+         return Level.Top;
       }
 
       public static Mode ChooseTurn(this Level side, GridPoint from, GridPoint to)
@@ -43,31 +52,31 @@ namespace Caching
          {
             if(from.Y > to.Y)
             {
-               return Mode.plus;
+               return Mode.Positive;
             }
 
-            return Mode.minus;
+            return Mode.Negative;
 
          }
          else
          {
             if(from.X > to.X)
             {
-               return Mode.plus;
+               return Mode.Positive;
             }
 
-            return Mode.minus;
+            return Mode.Negative;
          }       
       }
 
       public static bool IsVertical(this Level side)
       {
-         return side == Level.up || side == Level.down;
+         return side == Level.Top || side == Level.Bottom;
       }
 
       public static bool IsHorizontal(this Level side)
       {
-         return side == Level.left || side == Level.right;
+         return side == Level.Left || side == Level.Right;
       }
 
    }
@@ -128,20 +137,20 @@ namespace Caching
          int height = bounds.Height;
          if (width * dy  < height * dx && width * dy < -height * dx)
          {
-            return Level.up;
+            return Level.Top;
          }
 
          if (width * dy > height * dx && width * dy > -height * dx)
          {
-            return Level.down;
+            return Level.Bottom;
          }
 
          if (width * dy < height * dx && width * dy > -height * dx)
          {
-            return Level.right;
+            return Level.Right;
          }
 
-         return Level.left;
+         return Level.Left;
       }
    }
 
@@ -288,11 +297,11 @@ namespace Caching
             }
             if (from.Y > to.Y)
             {
-               this.startSide = Level.up;
+               this.startSide = Level.Top;
             }
             else
             {
-               this.startSide = Level.down;
+               this.startSide = Level.Bottom;
             }
             this.endSide = this.startSide.Opposite();
 
@@ -315,11 +324,11 @@ namespace Caching
             }
             if (from.X > to.X)
             {
-               this.startSide = Level.left;
+               this.startSide = Level.Left;
             }
             else
             {
-               this.startSide = Level.right;
+               this.startSide = Level.Right;
             }
 
             this.endSide = this.startSide.Opposite();
@@ -347,12 +356,12 @@ namespace Caching
 
          switch (side)
          {
-            case Level.up:
-            case Level.down:
+            case Level.Top:
+            case Level.Bottom:
                return -Math.Abs(from.Y - to.Y);
 
-            case Level.left:
-            case Level.right:
+            case Level.Left:
+            case Level.Right:
                return -Math.Abs(from.X - to.X);
          }
 

@@ -1,0 +1,11 @@
+namespace RDRA20
+{
+	/// <summary>
+	/// Holds the repository and the settings window host that EA hands to the add-in.
+	/// </summary>
+	static class AddinContext
+	{
+		static public EA.Repository Repository2;
+		static public SettingsWindowHost addin;
+	}
+}
