@@ -24,8 +24,10 @@ namespace EA
 
 		public dynamic GetAt(int index) => Items[index];
 
+		/// <summary>Null when the collection is empty; raises when it holds items but none of that name</summary>
 		public dynamic GetByName(string name)
 		{
+			if (Items.Count == 0) { return null; }
 			foreach (dynamic item in Items)
 			{
 				if (item.Name == name) { return item; }

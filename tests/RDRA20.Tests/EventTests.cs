@@ -140,6 +140,18 @@ namespace RDRA20.Tests
 			Assert.Equal("direct", model.Value("SELECT VALUE FROM t_connectortag WHERE ElementID = 30"));
 
 			Assert.False(model.DoubleClick("connector", 31));
+
+			var untagged = new Model(Connector(32, 1, 2, "関係") + "UPDATE t_connector SET Name = '参照' WHERE Connector_ID = 32;");
+			Ui.Run(() => handled = untagged.DoubleClick("connector", 32), form =>
+			{
+				var dialog = (ConnectorEditDialog)form;
+				title = dialog.textName.Text;
+				shownStyle = dialog.comboLineType.Text;
+				Ui.Click(dialog, "buttonOK");
+			});
+			Assert.True(handled);
+			Assert.Equal("参照", title);
+			Assert.Equal("直交", shownStyle);
 		}
 
 		[Fact]
