@@ -619,6 +619,8 @@ namespace Caching
         public void Clear()
         {
             connectors.Clear();
+            sources.Clear();
+            targets.Clear();
         }
     }
     sealed class RepositoryQuery

@@ -89,7 +89,9 @@ namespace RDRA20.Tests
 		public void BusinessElementTypesAreEditedSavedAndBecomeStereotypes()
 		{
 			StoreProvider.save(new ElementTypeStore(""));
-			var model = new Model("");
+			var packages = new[] { "アクター", "バリエーション・条件", "イベント", "外部システム", "要求モデル図", "システムコンテキスト図", "ビジネスコンテキスト図",
+				"状態モデル図", "情報モデル図", "ビジネスユースケース図", "ユースケース複合図", "システム外部環境", "ダイアグラム" };
+			var model = new Model(string.Concat(packages.Select((name, i) => Model.Package(i + 2, name, 1))) + Model.Element(20, "Class", "倉庫", 8, "東倉庫"));
 			string listed = "", selected = "";
 			string messages = model.Click("ビジネス要素の設定", form =>
 			{
@@ -123,6 +125,7 @@ namespace RDRA20.Tests
 			Assert.Equal("ICON_SERVICE", StoreProvider.getInstance().getDefinitionByKey("倉庫").imageFilePath);
 			string technology = (string)new MainClass().EA_OnInitializeTechnologies(new EA.Repository());
 			Assert.Contains("<Stereotype name=\"倉庫\" image=\"RDRA2.0::倉庫.png\"><Icon type=\"bitmap\">Qk1", technology);
+			Assert.Equal(20, new ElementIndex().FindElement("倉庫::東倉庫").ElementID);
 			StoreProvider.save(new ElementTypeStore(""));
 		}
 

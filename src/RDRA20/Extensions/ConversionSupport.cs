@@ -50,9 +50,10 @@ namespace RDRA20 {
 				case "業務":
 					return "ビジネスユースケース図";
 				case "ビジネスユースケース":
-					DiagramChoiceDialog bdlg = new DiagramChoiceDialog();
-					bdlg.ShowDialog();
-					return bdlg.DiagramTitle;
+					using (DiagramChoiceDialog bdlg = new DiagramChoiceDialog()) {
+						bdlg.ShowDialog();
+						return bdlg.DiagramTitle;
+					}
 				case "ユースケース":
 					return "ユースケース複合図";
 				default:

@@ -166,7 +166,7 @@ namespace RDRA20 {
 			}
 
 			ElementWrapper element = ElementWrapper.FromId(id);
-			if (!targets.Contains(element.Stereotype)) {
+			if (element.Stereotype == "" || !targets.Contains(element.Stereotype)) {
 				return;
 			}
 

@@ -24,7 +24,7 @@ namespace RDRA20
 
 			foreach (string name in StoreProvider.getInstance().getNames())
 			{
-				RegisterPackage("", name);
+				RegisterPackage("ビジネスコンテキスト図", name);
 			}
 
 			RegisterPackage("状態モデル図", "状態");

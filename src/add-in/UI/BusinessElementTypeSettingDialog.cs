@@ -29,6 +29,11 @@ namespace RDRA20
 
 		private void listBoxTypes_SelectedIndexChanged(object sender, EventArgs _)
 		{
+			if(listBoxTypes.SelectedIndex == -1)
+			{
+				return;
+			}
+
 			string key = listBoxTypes.SelectedItem.ToString();
 
 			var row = businessTypeSettingProvider.getDefinitionByKey(key);
@@ -103,10 +108,12 @@ namespace RDRA20
 
 			if(fd.ShowDialog() != DialogResult.OK)
 			{
+				fd.Dispose();
 				return;
 			}
 
 			comboBoxImageFilePath.Text = fd.FileName;
+			fd.Dispose();
 		}
 
 		private void BusinessElementTypeSettingDialog_Load(object sender, EventArgs _)
