@@ -102,18 +102,18 @@ namespace RDRA20
 
 		private void buttonReference_Click(object sender, EventArgs _)
 		{
-			var fd = new OpenFileDialog();
-			fd.Filter = "Bitmapファイル(*.bmp)|*.bmp";
-			fd.RestoreDirectory = true;
-
-			if(fd.ShowDialog() != DialogResult.OK)
+			using(var fd = new OpenFileDialog())
 			{
-				fd.Dispose();
-				return;
-			}
+				fd.Filter = "Bitmapファイル(*.bmp)|*.bmp";
+				fd.RestoreDirectory = true;
 
-			comboBoxImageFilePath.Text = fd.FileName;
-			fd.Dispose();
+				if(fd.ShowDialog() != DialogResult.OK)
+				{
+					return;
+				}
+
+				comboBoxImageFilePath.Text = fd.FileName;
+			}
 		}
 
 		private void BusinessElementTypeSettingDialog_Load(object sender, EventArgs _)
