@@ -25,7 +25,7 @@ namespace RDRA20 {
             if( 0 == elm_id ) {
                 return null;
             }
-            return FromElement( AddinContext.Repository2.GetElementByID( elm_id ) );
+            return FromElement( AddinContext.Repository.GetElementByID( elm_id ) );
         }
         /// <summary>
         /// 自身のステレオタイプ
@@ -122,7 +122,7 @@ namespace RDRA20 {
                 // 指定パッケージが見つからない
                 return null;
             }
-            EA.Package pkg = AddinContext.Repository2.GetPackageByID( pkg_id );
+            EA.Package pkg = AddinContext.Repository.GetPackageByID( pkg_id );
             if( null == pkg ) {
                 return null;
             }
@@ -187,12 +187,12 @@ namespace RDRA20 {
                 return false;
             }
 
-            AddinContext.Repository2.Execute( string.Format(
+            AddinContext.Repository.Execute( string.Format(
                 "UPDATE t_object Set Name = '', Stereotype = '{0}' WHERE Object_ID = {1}", new_stereo, this.element.ElementID ) );
-            AddinContext.Repository2.Execute( string.Format(
+            AddinContext.Repository.Execute( string.Format(
                 "INSERT INTO t_xref Values ('{0}', 'Stereotypes', 'element property', 'Public', NULL, NULL, NULL, NULL, 0, '@STEREO;Name={1}; FQName=RDRA20::{2}; @ENDSTEREO;', '{3}', '<none>', NULL)",
                 Guid.NewGuid(), new_stereo, new_stereo, this.element.ElementGUID ) );
-            AddinContext.Repository2.Execute( string.Format(
+            AddinContext.Repository.Execute( string.Format(
                 "INSERT INTO t_xref Values ('{0}', 'CustomProperties', 'element property', 'Public', NULL, NULL, NULL, NULL, 0, '@PROP=@NAME=_HideUmlLinks@ENDNAME;@TYPE=string@ENDTYPE;@VALU=True@ENDVALU;@PRMT=@ENDPRMT;@ENDPROP;', '{1}', '<none>', NULL)",
                 Guid.NewGuid(), this.element.ElementGUID ) );
             return true;
@@ -325,7 +325,7 @@ namespace RDRA20 {
             element.TaggedValues.Refresh();
             this.Data = "default";
             this.DataFormat = "default";
-            AddinContext.Repository2.AdviseElementChange( this.ElementId );
+            AddinContext.Repository.AdviseElementChange( this.ElementId );
             return false;
         }
     }
@@ -346,7 +346,7 @@ namespace RDRA20 {
             if( !context.HasStereotype( "RDRA20::関係" ) &&
                 !context.HasStereotype( "RDRA20::フロー" ) &&
                 !context.HasStereotype( "RDRA20::遷移" ) ) { return; }
-            this.con = AddinContext.Repository2.GetConnectorByGuid( context.ElementGUID );
+            this.con = AddinContext.Repository.GetConnectorByGuid( context.ElementGUID );
         }
         /// <summary>
         /// ステレオタイプ
@@ -406,7 +406,7 @@ namespace RDRA20 {
                 this.con.Name = frm.textName.Text;
                 this.con.Update();
             }
-            AddinContext.Repository2.AdviseConnectorChange( this.con.ConnectorID );
+            AddinContext.Repository.AdviseConnectorChange( this.con.ConnectorID );
             return true;
         }
         /// <summary>
@@ -455,13 +455,13 @@ namespace RDRA20 {
         public QueryResult( string sql )
         {
             if( "" == sql ) { return; }
-            string db_type = AddinContext.Repository2.RepositoryType();
+            string db_type = AddinContext.Repository.RepositoryType();
             if( db_type != "JET" ) {
                 sql = sql.Replace( "*", "%" );
                 sql = sql.Replace( "?", "_" );
                 sql = sql.Replace( "&", "||" );
             }
-            var xml = AddinContext.Repository2.SQLQuery( sql );
+            var xml = AddinContext.Repository.SQLQuery( sql );
             if( !xml.Contains( "<Data>" ) ) { return; }
             System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
             doc.LoadXml( xml );

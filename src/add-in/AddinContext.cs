@@ -5,7 +5,7 @@ namespace RDRA20
 	/// </summary>
 	static class AddinContext
 	{
-		static public EA.Repository Repository2;
+		static public EA.Repository Repository;
 		static public SettingsWindowHost addin;
 	}
 }

@@ -24,7 +24,7 @@ namespace RDRA20
 
 		public void EA_OnPostInitialized(EA.Repository repository)
 		{
-			AddinContext.Repository2 = repository;
+			AddinContext.Repository = repository;
 			SearchCommands.RegisterSearches();
 			AddinContext.addin = new SettingsWindowHost();
 
@@ -58,7 +58,7 @@ namespace RDRA20
 				return;
 			}
 
-			AddinContext.Repository2 = repository;
+			AddinContext.Repository = repository;
 			PackageIndex.GetInstance().Load();
 		}
 
@@ -304,7 +304,7 @@ namespace RDRA20
 
 		public void EA_OnPostOpenDiagram(EA.Repository repository, int diagramID)
 		{
-			AddinContext.Repository2 = repository;
+			AddinContext.Repository = repository;
 			QueryResult q = new QueryResult(String.Format(
 			                                  "SELECT o.Object_ID FROM t_object o, t_diagramobjects do " +
 			                                  "WHERE do.Diagram_ID = {0} AND do.Object_ID = o.Object_ID AND o.Stereotype = 'custom table'"

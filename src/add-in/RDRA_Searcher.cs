@@ -4,8 +4,8 @@ namespace RDRA20
 	{
 		static public void RegisterSearches()
 		{
-			AddinContext.Repository2.AddDefinedSearches(RDRA20.Properties.Resources.RDRA_SEARCH);
-			AddinContext.Repository2.AddDefinedSearches(RDRA20.Properties.Resources.RDRA_NOTE_SEARCH);
+			AddinContext.Repository.AddDefinedSearches(RDRA20.Properties.Resources.RDRA_SEARCH);
+			AddinContext.Repository.AddDefinedSearches(RDRA20.Properties.Resources.RDRA_NOTE_SEARCH);
 		}
 
 		static public void RunSearch(string stereotype)
@@ -34,12 +34,12 @@ namespace RDRA20
 				return;
 			}
 
-			AddinContext.Repository2.GetProjectInterface().RunModelSearch("RDRA_Search", tablename, true);
+			AddinContext.Repository.GetProjectInterface().RunModelSearch("RDRA_Search", tablename, true);
 		}
 
 		static private void searchNote()
 		{
-			AddinContext.Repository2.GetProjectInterface().RunModelSearch("RDRA_Note_Search", "", true);
+			AddinContext.Repository.GetProjectInterface().RunModelSearch("RDRA_Note_Search", "", true);
 		}
 	}
 }

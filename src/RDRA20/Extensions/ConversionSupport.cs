@@ -83,7 +83,7 @@ namespace RDRA20 {
 			TableDocument xml = new TableDocument(obj.Data, obj.DataFormat);
 			xml.ApplyBackgroundColors(null);
 			obj.DataFormat = xml.FormatXml;
-			AddinContext.Repository2.AdviseElementChange(obj.ElementId);
+			AddinContext.Repository.AdviseElementChange(obj.ElementId);
 
 			foreach (int aid in diag.GetConnectedElementIds(obj).Enumerate()) {
 				CustomTableElement eobj = ElementWrapper.FromId(aid) as CustomTableElement;
@@ -146,7 +146,7 @@ namespace RDRA20 {
 				txml.ApplyBackgroundColors(xml2);
 				eobj.Data = txml.TableXml;
 				eobj.DataFormat = txml.FormatXml;
-				AddinContext.Repository2.AdviseElementChange(eobj.ElementId);
+				AddinContext.Repository.AdviseElementChange(eobj.ElementId);
 			}
 			MessageBoxHelper.ShowInfo("反映が完了しました。");
 		}

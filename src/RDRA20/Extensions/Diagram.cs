@@ -9,10 +9,10 @@ namespace RDRA20 {
 
 		public DiagramWrapper(int diagId) {
 			if (diagId == 0) {
-				this.diag = AddinContext.Repository2.GetCurrentDiagram();
+				this.diag = AddinContext.Repository.GetCurrentDiagram();
 			}
 			else {
-				this.diag = AddinContext.Repository2.GetDiagramByID(diagId);
+				this.diag = AddinContext.Repository.GetDiagramByID(diagId);
 			}
 		}
 
@@ -34,7 +34,7 @@ namespace RDRA20 {
 			newDiag.ExtendedStyle = "HideStereo=1;HideEStereo=1;";
 			newDiag.StyleEx = "HideConnStereotype=1;";
 			newDiag.Update();
-			AddinContext.Repository2.CloseDiagram(newDiag.DiagramID);
+			AddinContext.Repository.CloseDiagram(newDiag.DiagramID);
 			return new DiagramWrapper(newDiag.DiagramID);
 		}
 
@@ -63,7 +63,7 @@ namespace RDRA20 {
 			}
 
 			EA.DiagramObject diagObj = this.diag.SelectedObjects.GetAt(0);
-			return ElementWrapper.FromElement(AddinContext.Repository2.GetElementByID(diagObj.ElementID));
+			return ElementWrapper.FromElement(AddinContext.Repository.GetElementByID(diagObj.ElementID));
 		}
 
 		public IdSet GetConnectedElementIds(ElementWrapper obj) {
@@ -76,7 +76,7 @@ namespace RDRA20 {
 
 			foreach (string strId in da.GetTexts()) {
 				int intId = int.Parse(strId);
-				EA.Element element = AddinContext.Repository2.GetElementByID(intId);
+				EA.Element element = AddinContext.Repository.GetElementByID(intId);
 
 				// 会社・組織の場合は、内包範囲の要素まで含める
 				if (element.Stereotype == "会社" || element.Stereotype == "組織") {
@@ -91,7 +91,7 @@ namespace RDRA20 {
 							continue;
 						}
 
-						EA.Element eele = AddinContext.Repository2.GetElementByID(dobj.ElementID);
+						EA.Element eele = AddinContext.Repository.GetElementByID(dobj.ElementID);
 						if (eele.Stereotype == "会社" || eele.Stereotype == "組織" || eele.Stereotype == "業務") {
 							continue;
 						}
@@ -211,7 +211,7 @@ namespace RDRA20 {
 		}
 
 		public void AddActivityPartition(int id, int lane = 0) {
-			EA.Package apkg = AddinContext.Repository2.GetPackageByID(this.diag.PackageID);
+			EA.Package apkg = AddinContext.Repository.GetPackageByID(this.diag.PackageID);
 			foreach (EA.Element aele in apkg.Elements) {
 				if (aele.Type != "ActivityPartition") {
 					continue;
@@ -228,11 +228,11 @@ namespace RDRA20 {
 		}
 
 		public void SaveDiagram() {
-			AddinContext.Repository2.SaveDiagram(this.diag.DiagramID);
+			AddinContext.Repository.SaveDiagram(this.diag.DiagramID);
 		}
 
 		public void ReloadDiagram() {
-			AddinContext.Repository2.ReloadDiagram(this.diag.DiagramID);
+			AddinContext.Repository.ReloadDiagram(this.diag.DiagramID);
 		}
 
 		public bool TryPlaceActorPartition(int id) {
@@ -265,7 +265,7 @@ namespace RDRA20 {
 				}
 			}
 
-			AddinContext.Repository2.OpenDiagram(int.Parse(da.GetFirstValue()));
+			AddinContext.Repository.OpenDiagram(int.Parse(da.GetFirstValue()));
 			return true;
 		}
 	}

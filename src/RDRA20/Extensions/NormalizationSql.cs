@@ -25,7 +25,7 @@ namespace RDRA20 {
 		/// モデル要素パッケージ下の要素をアプリケーションに正規化する
 		/// </summary>
 		public static void InstallModel() {
-			EA.Repository rep = AddinContext.Repository2;
+			EA.Repository rep = AddinContext.Repository;
 			rep.SaveAllDiagrams();
 			object obj = rep.GetTreeSelectedObject();
 			RdraModelSetup setup = new RdraModelSetup();
@@ -75,7 +75,7 @@ namespace RDRA20 {
 
 			string sql = string.Format("UPDATE t_object SET Package_ID = {0}, ParentID = 0 WHERE Object_Type = '{1}' AND Stereotype = '{2}' AND NOT Package_ID = {3}",
 				pkgId, type, stereo, pkgId);
-			AddinContext.Repository2.Execute(sql);
+			AddinContext.Repository.Execute(sql);
 		}
 
 		/// <summary>
@@ -90,11 +90,11 @@ namespace RDRA20 {
 			string sql = string.Format("UPDATE t_object SET Package_ID = {0}, ParentID = 0 WHERE NOT Package_ID = {1} AND NOT EXISTS (SELECT 1 FROM t_diagramobjects do WHERE t_object.Object_ID = do.Object_ID)", pkgId, pkgId);
 			sql += " AND EXISTS (SELECT 1 FROM t_xref r WHERE r.Client = t_object.ea_guid AND r.Name = 'Stereotypes' AND r.Description LIKE '*RDRA20::*')";
 
-			if (AddinContext.Repository2.RepositoryType() != "JET") {
+			if (AddinContext.Repository.RepositoryType() != "JET") {
 				sql = sql.Replace("*", "%");
 			}
 
-			AddinContext.Repository2.Execute(sql);
+			AddinContext.Repository.Execute(sql);
 		}
 
 		/// <summary>
@@ -108,7 +108,7 @@ namespace RDRA20 {
 			}
 
 			sql = "INSERT INTO t_requiretypes (Requirement, Description, Notes) VALUES ('RDRA要求', 'RDRA2.0の要求', 'Stereotype:RDRA20::RDRA要求')";
-			AddinContext.Repository2.Execute(sql);
+			AddinContext.Repository.Execute(sql);
 		}
 
 		/// <summary>
@@ -123,7 +123,7 @@ namespace RDRA20 {
 
 			sql = "INSERT INTO t_propertytypes (Property, Description, Notes) VALUES ('分類', 'PropertyType', " +
 				@"'Type=Enum;Values=要望,要求,課題,要件;RaQuestUserDefinedAttribute=True;')";
-			AddinContext.Repository2.Execute(sql);
+			AddinContext.Repository.Execute(sql);
 		}
 
 		/// <summary>
@@ -132,7 +132,7 @@ namespace RDRA20 {
 		public static void BuildDiagramCatalog() {
 			RdraModelSetup nor = new RdraModelSetup();
 			nor.CreateDiagram();
-			AddinContext.Repository2.RefreshModelView(0);
+			AddinContext.Repository.RefreshModelView(0);
 			MessageBoxHelper.ShowInfo("処理が完了しました。");
 		}
 
@@ -146,7 +146,7 @@ namespace RDRA20 {
 				return;
 			}
 
-			EA.Package apkg = AddinContext.Repository2.GetPackageByID(pkgId);
+			EA.Package apkg = AddinContext.Repository.GetPackageByID(pkgId);
 			EA.Diagram diag = this.SelectDiagram(apkg, "全ダイアグラム一覧");
 			if (diag == null) {
 				diag = apkg.Diagrams.AddNew("全ダイアグラム一覧", "Custom");
@@ -180,7 +180,7 @@ namespace RDRA20 {
 					as_obj.StyleEx = this.diag_array[ind, 1];
 					as_obj.Update();
 
-					AddinContext.Repository2.Execute(string.Format("UPDATE t_object SET PDATA1 = '{0}' WHERE Object_ID = {1}", diagId.Replace("'", "''"), as_obj.ElementID));
+					AddinContext.Repository.Execute(string.Format("UPDATE t_object SET PDATA1 = '{0}' WHERE Object_ID = {1}", diagId.Replace("'", "''"), as_obj.ElementID));
 
 					EA.DiagramObject diago = diag.DiagramObjects.AddNew("", "");
 					diago.ElementID = as_obj.ElementID;
@@ -209,7 +209,7 @@ namespace RDRA20 {
 			}
 
 			string title = this.diag_array[ind, 0] + " 一覧";
-			EA.Package apkg = AddinContext.Repository2.GetPackageByID(aPkgId);
+			EA.Package apkg = AddinContext.Repository.GetPackageByID(aPkgId);
 			EA.Diagram adiag = this.SelectDiagram(apkg, title);
 			if (adiag == null) {
 				return;
@@ -251,11 +251,11 @@ namespace RDRA20 {
 			}
 
 			string sql = "DELETE FROM t_xref WHERE Client IN (SELECT ea_guid FROM t_object WHERE Object_ID IN (" + ids + "));";
-			AddinContext.Repository2.Execute(sql);
+			AddinContext.Repository.Execute(sql);
 			sql = "DELETE FROM t_diagramobjects WHERE Object_ID IN (" + ids + ");";
-			AddinContext.Repository2.Execute(sql);
+			AddinContext.Repository.Execute(sql);
 			sql = "DELETE FROM t_object WHERE Object_ID IN (" + ids + ");";
-			AddinContext.Repository2.Execute(sql);
+			AddinContext.Repository.Execute(sql);
 		}
 
 		private EA.Diagram SelectDiagram(EA.Package pkg, string sn) {

@@ -53,7 +53,7 @@ namespace RDRA20
 				throw new PackageNotFoundException();
 			}
 
-			EA.Package package = AddinContext.Repository2.GetPackageByID(packageID);
+			EA.Package package = AddinContext.Repository.GetPackageByID(packageID);
 			recSetElementsFrom(package, stereotype);
 		}
 
