@@ -33,7 +33,7 @@ namespace RDRA20
 				return;
 			}
 
-			AddinContext.addin.migratePackageToReview();
+			AddinContext.addin.upgradeSettings();
 		}
 
 		public void EA_FileOpen(EA.Repository repository)

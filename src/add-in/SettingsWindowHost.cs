@@ -11,7 +11,7 @@ namespace RDRA20
 		/// <summary>
 		/// 以前のバージョンで保存した設定を一度だけ引き継ぐ
 		/// </summary>
-		public void migratePackageToReview()
+		public void upgradeSettings()
 		{
 			if (!Properties.Settings.Default.UpgradeRequired)
 			{
