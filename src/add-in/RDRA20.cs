@@ -2,8 +2,6 @@ using System;
 
 using System.Windows.Forms;
 
-using RDRA20;
-
 namespace RDRA20
 {
 	public class MainClass
@@ -62,7 +60,7 @@ namespace RDRA20
 			PackageIndex.GetInstance().Load();
 		}
 
-		public object EA_GetMenuItems(EA.Repository _1
+		public object EA_GetMenuItems(EA.Repository repository
 		                              , string menuLocation, string menuName)
 		{
 
@@ -115,11 +113,11 @@ namespace RDRA20
 		}
 
 		public void EA_GetMenuState(EA.Repository repository
-		                            , string _2
-		                            , string _3
-		                            , string _4
+		                            , string menuLocation
+		                            , string menuName
+		                            , string itemName
 		                            , ref bool isEnabled
-		                            , ref bool _6)
+		                            , ref bool isChecked)
 		{
 			isEnabled = false;
 
@@ -136,7 +134,7 @@ namespace RDRA20
 			isEnabled = true;
 		}
 
-		public void EA_MenuClick(EA.Repository repository, string _2, string _3, string itemName)
+		public void EA_MenuClick(EA.Repository repository, string menuLocation, string menuName, string itemName)
 		{
 			if (_cannotWorkNow)
 			{
@@ -188,7 +186,7 @@ namespace RDRA20
 			}
 		}
 
-		public bool EA_OnPostNewDiagram(EA.Repository _1,
+		public bool EA_OnPostNewDiagram(EA.Repository repository,
 		                                EA.EventProperties info)
 		{
 			if (_cannotWorkNow)
@@ -209,7 +207,7 @@ namespace RDRA20
 			return true;
 		}
 
-		public bool EA_OnPostNewElement(EA.Repository _1, EA.EventProperties info)
+		public bool EA_OnPostNewElement(EA.Repository repository, EA.EventProperties info)
 		{
 			if (_cannotWorkNow)
 			{
@@ -243,7 +241,7 @@ namespace RDRA20
 			return false;
 		}
 
-		public bool EA_OnPreNewDiagramObject(EA.Repository _1,
+		public bool EA_OnPreNewDiagramObject(EA.Repository repository,
 		                                     EA.EventProperties info)
 		{
 			if (_cannotWorkNow)
@@ -263,9 +261,9 @@ namespace RDRA20
 		}
 
 		public bool EA_OnContextItemDoubleClicked(
-		    EA.Repository Repository, string _2, EA.ObjectType _3)
+		    EA.Repository repository, string guid, EA.ObjectType objectType)
 		{
-			EA.EASelection selection = Repository.CurrentSelection;
+			EA.EASelection selection = repository.CurrentSelection;
 			if (selection == null)
 			{
 				return false;
@@ -275,9 +273,7 @@ namespace RDRA20
 			switch (context.ContextType)
 			{
 				case EA.ObjectType.otConnector:
-					ConnectorWrapper handler;
-					handler = new ConnectorWrapper(context);
-					return handler.EditConnector();
+					return new ConnectorWrapper(context).EditConnector();
 				case EA.ObjectType.otDiagram:					
 					if( Control.ModifierKeys != Keys.Alt)
 					{
