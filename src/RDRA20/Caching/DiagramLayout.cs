@@ -57,16 +57,16 @@ namespace Caching
         /// <summary>
         /// EAのオブジェクトIDを使って図形を取得する
         /// </summary>
-        /// <param name="i">EAのオブジェクトID</param>
+        /// <param name="id">EAのオブジェクトID</param>
         /// <returns>指定した図形</returns>
-        public DiagramNode GetNode(int i) => items[i];
+        public DiagramNode GetNode(int id) => items[id];
 
         /// <summary>
         /// 図形の一意IDを使って図形を取得する
         /// </summary>
-        /// <param name="i">図形の一意ID</param>
+        /// <param name="uniqueId">図形の一意ID</param>
         /// <returns>指定した図形</returns>
-        public DiagramNode GetNode(string i) => items[i];
+        public DiagramNode GetNode(string uniqueId) => items[uniqueId];
 
 
         /// <summary>
@@ -81,7 +81,7 @@ namespace Caching
                     var parent = GetNode(node.ParentId);
 
                     // 親に自分を追加
-                    if (parent != null && StyleRules.AlwaysTrue(node.Stereotype))
+                    if (parent != null && StyleRules.HasSingleParent(node.Stereotype))
                     {
                         parent.AddChild(node.ElementId);
                     }
@@ -118,7 +118,7 @@ namespace Caching
             {
                 if (node.HasStereotype() && !node.HasChildren() && GetNode(node.ParentId) == null)
                 {
-                    if (StyleRules.AlwaysTrue(node.Stereotype))
+                    if (StyleRules.HasSingleParent(node.Stereotype))
                     {
                         AlignX(node);
                         AlignY(node);
@@ -284,7 +284,7 @@ namespace Caching
             ElementId = obj.ElementID;
             ParseUniqueId();
             selected = sel;
-            arrows = new ArrowTable(IsDetached());
+            arrows = new ArrowTable(IsFixed());
         }
 
         public string UniqueId
@@ -313,8 +313,7 @@ namespace Caching
         {
             get
             {
-                NodeBounds bounds = new NodeBounds(obj);
-                return bounds.Center;
+                return new NodeBounds(obj).Center;
             }
         }
 
@@ -327,7 +326,7 @@ namespace Caching
             }
             return StyleRules.HasValue(Stereotype);
         }
-        public bool IsDetached() => StyleRules.IsNone(Stereotype);
+        public bool IsFixed() => StyleRules.IsFixed(Stereotype);
         public void AddChild(int i) => children.Add(i);
         public IEnumerable<int> GetChildIds()
         {
@@ -480,7 +479,7 @@ namespace Caching
         }
     }
 
-    static class DirectionExtensions // Extension
+    static class DirectionExtensions
     {
         /// <summary>
         /// 反対方向
@@ -532,7 +531,7 @@ namespace Caching
         /// </summary>
         /// <param name="s">ステレオタイプ</param>
         /// <returns>判定結果</returns>
-        public static bool IsNone(string s)
+        public static bool IsFixed(string s)
         {
             return false;
         }
@@ -541,7 +540,7 @@ namespace Caching
         /// </summary>
         /// <param name="s">ステレオタイプ</param>
         /// <returns>判定結果</returns>
-        public static bool AlwaysTrue(string s)
+        public static bool HasSingleParent(string s)
         {
             return true;
         }
@@ -663,13 +662,13 @@ namespace Caching
             return true;
         }
 
-        public string GetValue(string t, string w, string c)
+        public string GetValue(string keyColumn, string keyValue, string column)
         {
             if (!HasData())
             {
                 return ("");
             }
-            var node = data.SelectSingleNode($"/EADATA/Dataset_0/Data/Row/{c}[../{t}='{w}']");
+            var node = data.SelectSingleNode($"/EADATA/Dataset_0/Data/Row/{column}[../{keyColumn}='{keyValue}']");
             if (node == null)
             {
                 return ("");

@@ -371,7 +371,7 @@ namespace Caching
       private void ResetPath(DiagramNode source, DiagramNode target)
       {
          this.points.Clear();
-         if (source.IsDetached() && target.IsDetached())
+         if (source.IsFixed() && target.IsFixed())
          {
             GridPoint endPoint = target.Geometry.GetEdgePoint(this.endSide);
             this.points.Add(endPoint);

@@ -20,9 +20,9 @@ namespace Caching
     {
       get
       {
-        if (!((IDictionary<string, int>)idsByKey).ContainsKey(key))
+        if (!idsByKey.ContainsKey(key))
           return null;
-        return ((IDictionary<int, DiagramNode>)itemsById)[idsByKey[key]];
+        return itemsById[idsByKey[key]];
       }
     }
 
