@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 namespace RDRA20 {
-    #region RDRAElement class
+    #region ElementWrapper class
 
     class ElementWrapper {
 
@@ -66,8 +66,7 @@ namespace RDRA20 {
                     return true;
                 }
             }
-            var bln = this.element.FQStereotype.Contains( "RDRA20" );
-            return bln;
+            return this.element.FQStereotype.Contains( "RDRA20" );
         }
         /// <summary>
         /// 開始または終了のデータ構造か
@@ -227,7 +226,7 @@ namespace RDRA20 {
         #endregion
     }
     #endregion
-    #region RDRADataElement class
+    #region CustomTableElement class
 
     class CustomTableElement : ElementWrapper {
         /// <summary>
@@ -330,7 +329,7 @@ namespace RDRA20 {
         }
     }
     #endregion
-    #region RDRAObject class
+    #region ConnectorWrapper class
     class ConnectorWrapper {
         /// <summary>
         /// カレントコネクタの情報
@@ -441,7 +440,7 @@ namespace RDRA20 {
         }
     }
     #endregion
-    #region Resource class
+    #region QueryResult class
     class QueryResult {
         /// <summary>
         /// 取得結果
