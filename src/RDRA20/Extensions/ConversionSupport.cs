@@ -91,14 +91,14 @@ namespace RDRA20 {
 					continue;
 				}
 
-				Rectangle chilcArea = diag.GetElementBounds(eobj.ElementId);
-				if (chilcArea.IsEmpty) {
+				Rectangle childArea = diag.GetElementBounds(eobj.ElementId);
+				if (childArea.IsEmpty) {
 					continue;
 				}
 
 				TableDocument xml2 = new TableDocument(eobj.Data, eobj.DataFormat);
-				TableDocument txml = new TableDocument("<customtable><table/></customtable>", "<dataformat><style><grid rows='0' columns='0'/><cells/></style></dataformat>");
-				if (chilcArea.Left > baseArea.Left) {
+				TableDocument txml = new TableDocument();
+				if (childArea.Left > baseArea.Left) {
 					// 下位要素が右側に配置されている場合
 					txml.AppendRow(xml2, 0, "");
 					foreach (string colName in xml.EnumerateLabels()) {

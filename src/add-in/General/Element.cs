@@ -6,7 +6,7 @@ namespace RDRA20
 	class ElementIndex
 	{
 		private readonly Dictionary<string, EA.Element> _collection = new Dictionary<string, EA.Element>();
-		private readonly PackageIndex _packageIDHolder = PackageIndex.GetInstance();
+		private readonly PackageIndex _packageIndex = PackageIndex.GetInstance();
 
 		public ElementIndex()
 		{
@@ -47,7 +47,7 @@ namespace RDRA20
 				stereotype = packageName;
 			}
 
-			int packageID = _packageIDHolder.GetPackageId(packageName);
+			int packageID = _packageIndex.GetPackageId(packageName);
 			if (packageID == 0)
 			{
 				throw new PackageNotFoundException();

@@ -53,9 +53,7 @@ namespace RDRA20
 			row.imageName = comboBoxImageName.Text;
 			row.imageFilePath = comboBoxImageFilePath.Text;
 
-			bool valid = row.validate();
-
-			if(!valid)
+			if(!row.validate())
 			{
 				MessageBoxHelper.ShowWarning("入力内容が不足しているか、文字列にカンマあるいはセミコロンが含まれています。");
 				return;
